@@ -15,8 +15,7 @@ namespace KGnPermaBD
     public class KGnPerma:IKGnPerma,IAppServer,IDisposable
     {
         /// <summary>
-        /// Replaced by Set_Appserver, including during reconnects; the old channel is not closed at
-        /// that point.
+        /// Replaced by Set_Appserver, including during reconnects; the old channel is aborted first.
         /// </summary>
         private IKGnPermaWCF com;
         /// <summary>
@@ -34,9 +33,9 @@ namespace KGnPermaBD
         private string g_valueB;
 
         /// <summary>
-        /// Forwards to the service and retries once after a communication failure or a timeout. The
-        /// retry runs outside the try, so a second failure reaches the COM caller as a raw .NET
-        /// exception.
+        /// Forwards to the service and retries once after a communication failure. The retry runs
+        /// outside the try, so a second failure reaches the COM caller as a raw .NET exception. A
+        /// timeout is not retried, because the server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref Object OwnerData)
         {
@@ -75,18 +74,9 @@ namespace KGnPermaBD
                     return resultado;
                 };
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException err)
             {
-                InicializaServer();
-                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (resultado == null)
-                {
-                    return ((object)System.DBNull.Value);
-                }
-                else
-                {
-                    return resultado;
-                };
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
             }
             catch (System.Exception err)
             {
@@ -646,6 +636,10 @@ namespace KGnPermaBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            };
             com = new ServiceWrapper<IKGnPermaWCF>(valueA, valueB).Channel;
         }
 

@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using KGnPermaBD;
 using Midas;
 using Xunit;
@@ -81,6 +83,28 @@ namespace KGnPermaBD.Tests
             Ingresar();
             Assert.Equal(new object[] { "delta" }, (object[])appServer.AS_ApplyUpdates("dspEmpleados", new object[] { "delta" }, -1, out cuenta, ref ownerData));
             Assert.Equal(0, cuenta);
+
+            // The server applies the delta after the client has timed out: it is not sent again.
+            ((IContextChannel)typeof(KGnPerma).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kgnPerma)).OperationTimeout = TimeSpan.FromSeconds(1);
+            RegistroLento lento = new RegistroLento();
+            Console.SetOut(lento);
+            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("dspEmpleados", new object[] { "delta" }, -1, out cuenta, ref ownerData));
+            Assert.Equal("AS_ApplyUpdates(dspEmpleados, {delta}, -1, propietario)" + Environment.NewLine, lento.ToString());
+        }
+
+        /// <summary>
+        /// Holds the server up for two seconds after it logs a call to AS_ApplyUpdates.
+        /// </summary>
+        private class RegistroLento : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (value.StartsWith("AS_ApplyUpdates"))
+                {
+                    Thread.Sleep(2000);
+                }
+            }
         }
 
         [Fact]
@@ -231,9 +255,6 @@ namespace KGnPermaBD.Tests
             object parametros = new object[] { "p1" };
             Assert.Equal(new object[] { "dspEmpleados", "select 1", new object[] { "p1" } },
                 (object[])appServer.AS_GetRecords("dspEmpleados", 1, out cuenta, 0, "select 1", ref parametros, ref ownerData));
-
-            ReiniciarServidor();
-            Assert.Equal(new object[] { "delta" }, (object[])appServer.AS_ApplyUpdates("dspEmpleados", new object[] { "delta" }, -1, out cuenta, ref ownerData));
 
             ReiniciarServidor();
             Assert.Equal(1, perma.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
