@@ -29,8 +29,8 @@ namespace KGnPermaBD
         /// Endpoint arguments from the last Set_Appserver, reused by InicializaServer to rebuild
         /// the channel.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Forwards to the service and retries once after a communication failure. The retry runs
@@ -620,7 +620,7 @@ namespace KGnPermaBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw (new COMException(g_Txterror));
@@ -633,8 +633,8 @@ namespace KGnPermaBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
 
             if (com != null)
             {

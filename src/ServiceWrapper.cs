@@ -7,18 +7,18 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a session channel of contract T to the app server at net.tcp://{valueA}:{valueB}/{T's name}.
+    /// Opens a session channel of contract T to the app server at net.tcp://{host}:{port}/{T's name}.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        /// <param name="valueA">Host name of the app server.</param>
-        /// <param name="valueB">TCP port of the app server.</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="host">Host name of the app server.</param>
+        /// <param name="port">TCP port of the app server.</param>
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             KnownTypesSerializerBehavior.AddTo(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
