@@ -76,7 +76,7 @@ namespace KGnPermaBD
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -181,7 +181,7 @@ namespace KGnPermaBD
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -206,7 +206,7 @@ namespace KGnPermaBD
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -231,7 +231,7 @@ namespace KGnPermaBD
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -256,7 +256,7 @@ namespace KGnPermaBD
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -285,7 +285,7 @@ namespace KGnPermaBD
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -366,11 +366,11 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -395,12 +395,12 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + Message));
+                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + MensajeInactividad));
 
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + MensajeInactividad)));
 
             }
             catch (System.Exception err)
@@ -421,11 +421,11 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + Message));
+                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + MensajeInactividad));
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -450,11 +450,11 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + Message));
+                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + MensajeInactividad));
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -478,11 +478,11 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + Message));
+                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + MensajeInactividad));
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -503,11 +503,11 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + Message));
+                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + MensajeInactividad));
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -591,11 +591,11 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + Message));
+                throw (new System.Runtime.InteropServices.COMException(err.GetType().FullName + "  " + MensajeInactividad));
             }
             catch (System.TimeoutException err)
             {
-                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + Message)));
+                throw (new System.Runtime.InteropServices.COMException((err.GetType().FullName + "  " + MensajeInactividad)));
             }
             catch (System.Exception err)
             {
@@ -608,7 +608,7 @@ namespace KGnPermaBD
         /// Fixed Spanish text reporting that the inactivity time was exceeded, shown to users when
         /// a call is not retried.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         public KGnPerma()
         {
 
