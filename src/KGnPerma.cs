@@ -47,7 +47,7 @@ namespace KGnPermaBD
                 // a null reference.
                 if (resultado == null)
                 {
-                    return ((object)System.DBNull.Value);
+                    return System.DBNull.Value;
                 }
                 else
                 {
@@ -67,7 +67,7 @@ namespace KGnPermaBD
                 resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (resultado == null)
                 {
-                    return ((object)System.DBNull.Value);
+                    return System.DBNull.Value;
                 }
                 else
                 {
@@ -318,13 +318,13 @@ namespace KGnPermaBD
             }
             catch (System.ServiceModel.CommunicationException err)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = err.Message;
                 return (0);
             }
             catch (System.TimeoutException err)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = err.Message;
                 return (0);
             }
@@ -357,7 +357,7 @@ namespace KGnPermaBD
                 object[] psDataOUT;
                 int resultado;
                 resultado = com.Generic(psDataIN, out psDataOUT);
-                pDataOUT = (object)psDataOUT;
+                pDataOUT = psDataOUT;
                 return resultado;
             }
             catch (System.ServiceModel.FaultException err)
@@ -581,7 +581,7 @@ namespace KGnPermaBD
             {
                 psDataIn = (object[])pDataIn;
                 resultado = com.Ejecutar(psDataIn, out psDataOut, out pStError);
-                pDataOut = (object)psDataOut;
+                pDataOut = psDataOut;
                 return resultado;
 
             }
