@@ -467,9 +467,7 @@ namespace KGnPermaBD
             try
             {
                 object[] v_pDataIN = (object[])pDataIN;
-                int resultado;
-                resultado = com.GenerarRMT(v_pDataIN);
-                return resultado;
+                return com.GenerarRMT(v_pDataIN);
 
             }
             catch (System.ServiceModel.FaultException err)
@@ -517,19 +515,12 @@ namespace KGnPermaBD
 
         /// <summary>
         /// Retries once after a communication failure or a timeout, after the channel is rebuilt
-        /// and login is repeated. Separate locals are used for each path.
+        /// and login is repeated.
         /// </summary>
         public Int32 EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             object[] v_pDataIN, r_pDataOUT;
             int resultado;
-
-            object[] v_pDataIN1;
-            int resultado1;
-            object[] r_pDataOUT1;
-            object[] v_pDataIN2;
-            int resultado2;
-            object[] r_pDataOUT2;
             try
             {
                 v_pDataIN = (object[])pDataIN;
@@ -547,18 +538,18 @@ namespace KGnPermaBD
                 // If a previous login left g_data_in null, ProgramLogin throws, and no
                 // COMException is raised here.
                 InicializaServer();
-                v_pDataIN1 = (object[])pDataIN;
-                resultado1 = com.EjecutarSQL(v_pDataIN1, out r_pDataOUT1, out pStError);
-                pDataOUT = r_pDataOUT1;
-                return resultado1;
+                v_pDataIN = (object[])pDataIN;
+                resultado = com.EjecutarSQL(v_pDataIN, out r_pDataOUT, out pStError);
+                pDataOUT = r_pDataOUT;
+                return resultado;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
-                v_pDataIN2 = (object[])pDataIN;
-                resultado2 = com.EjecutarSQL(v_pDataIN2, out r_pDataOUT2, out pStError);
-                pDataOUT = r_pDataOUT2;
-                return resultado2;
+                v_pDataIN = (object[])pDataIN;
+                resultado = com.EjecutarSQL(v_pDataIN, out r_pDataOUT, out pStError);
+                pDataOUT = r_pDataOUT;
+                return resultado;
 
             }
             catch (System.Exception err)
